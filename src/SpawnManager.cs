@@ -1,0 +1,153 @@
+using System;
+using UnityEngine;
+
+public class SpawnManager : MonoBehaviour
+{
+    [SerializeField] private GameObject _groundPrefab;
+    [SerializeField] private GameObject[] _bgPrefab;
+    [SerializeField] private GameObject[] _obstacles;
+    [SerializeField] private int[] _obsProbDist;
+    [SerializeField] private GameObject[] _items;
+    [SerializeField] private int[] _itemsProbDist;
+    [SerializeField] private Transform _groundContainer;
+    [SerializeField] private Transform _obstacleContainer;
+    [SerializeField] private Transform[] _bgContainer;
+    [SerializeField] private Status _statusBar;
+
+    private float _currSpeedFactor = 1f;
+    private GameObject _item;
+    private bool _itemActive = false;
+
+    private GameObject _GetRandomObstacle()
+    {
+        int randVal;
+        System.Random obj = new System.Random();
+        randVal = obj.Next(0, 100);
+        int tempProb = 0;
+
+        for (int i = 0; i < _obstacles.Length; i++)
+        {
+            tempProb += _obsProbDist[i];
+            if (randVal < tempProb)
+            {
+                return _obstacles[i];
+            }
+        }
+        return null;
+    }
+    private GameObject _GetRandomItem()
+    {
+        int randVal;
+        System.Random obj = new System.Random();
+        randVal = obj.Next(0, 100);
+        int tempProb = 0;
+
+        for (int i = 0; i < _items.Length; i++)
+        {
+            tempProb += _itemsProbDist[i];
+            if (randVal < tempProb)
+            {
+                return _items[i];
+            }
+        }
+        return null;
+    }
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        Instantiate(_groundPrefab, new Vector3(-5.8f, 0, 0), Quaternion.identity, _groundContainer);
+        Instantiate(_obstacles[0], new Vector3(-5.8f, 0f, 0f), Quaternion.identity, _obstacleContainer);
+        Instantiate(_groundPrefab, new Vector3(0, 0, 0), Quaternion.identity, _groundContainer);
+        Instantiate(_obstacles[0], new Vector3(0, 0f, 0f), Quaternion.identity, _obstacleContainer);
+        Instantiate(_groundPrefab, new Vector3(5.8f, 0, 0), Quaternion.identity, _groundContainer);
+        Instantiate(_obstacles[0], new Vector3(5.8f, 0f, 0f), Quaternion.identity, _obstacleContainer);
+        for (int i = 0; i < _bgContainer.Length; i++)
+        {
+            GameObject _temp = Instantiate(_bgPrefab[i], new Vector3(-5f, 0.4f, 1f), Quaternion.identity, _bgContainer[i]);
+            _temp.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+        }
+        _itemActive = false;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (_groundContainer.childCount < 5)
+        {
+            var x = Instantiate(_groundPrefab, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x + 5.72f, 0, 0), Quaternion.identity, _groundContainer);
+            x.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+            GameObject tempObstacle = _GetRandomObstacle();
+            if (tempObstacle.tag != "Empty")
+            {
+                var y = Instantiate(tempObstacle, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x, 0.5f, 0f), Quaternion.identity, _obstacleContainer);
+                y.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+                if (tempObstacle.name == "asteroid")
+                {
+                    Transform last = _obstacleContainer.GetChild(_obstacleContainer.childCount - 1 - 1);
+                    Vector3 lastPos = last.position;
+                    Destroy(last.gameObject);
+                    var z = Instantiate(_obstacles[0], lastPos, Quaternion.identity, _obstacleContainer);
+                    z.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+                }
+            }
+            else
+            {
+                var y = Instantiate(tempObstacle, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x, 0.5f, 0f), Quaternion.identity, _obstacleContainer);
+                y.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+                GameObject tempItem = _GetRandomItem();
+                if ((tempItem != null) && (_item == null) && (!_itemActive))
+                {
+                    _item = Instantiate(tempItem, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x, 0.5f, 0f), Quaternion.identity, transform);
+                }
+            }
+        }
+        for (int i = 0; i < _bgContainer.Length; i++)
+        {
+            if (_bgContainer[i].childCount < 3)
+            {
+                Instantiate(_bgPrefab[i], new Vector3(_bgContainer[i].GetChild(_bgContainer[i].childCount - 1).position.x + ((_bgPrefab[i].GetComponent<MeshRenderer>()).bounds.size.x - 0.1f), 0.4f, 1f), Quaternion.identity, _bgContainer[i]).GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+            }
+        }
+    }
+
+    public void ResetScene()
+    {
+        for (int i = 0; i < _obstacleContainer.childCount; i++)
+        {
+            _obstacleContainer.GetChild(i).GetChild(0).gameObject.GetComponent<MeshCollider>().enabled = false;
+            _obstacleContainer.GetChild(i).GetChild(0).gameObject.GetComponent<MeshRenderer>().enabled = false;
+        }
+        if (_item != null)
+        {
+            Destroy(_item.gameObject);
+        }
+    }
+
+    public void ChangeSpeed(float factor)
+    {
+        _currSpeedFactor = factor;
+        for (int i = 0; i < _groundContainer.childCount; i++)
+        {
+            _groundContainer.GetChild(i).GetComponent<SegmentControl>().SetSpeed(factor);
+        }
+        for (int i = 0; i < _obstacleContainer.childCount; i++)
+        {
+            _obstacleContainer.GetChild(i).GetComponent<SegmentControl>().SetSpeed(factor);
+        }
+        foreach (Transform container in _bgContainer)
+        {
+            for (int i = 0; i < container.childCount; i++)
+            {
+                container.GetChild(i).GetComponent<SegmentControl>().SetSpeed(factor);
+            }
+        }
+        _statusBar.SetSpeed(factor);
+    }
+
+
+    public void SetItemActive(bool newVal)
+    {
+        _itemActive = newVal;
+    }
+}
