@@ -12,77 +12,56 @@ public class Scene
 {
     public Camera camera;
     public PlayerControl control;
-    public Transform[] dinos;
-    public GameObject start;
-    public GameObject gameover;
-    public GameObject status;
-    public TextMeshProUGUI score;
-    public TextMeshProUGUI bonus;
-    public RawImage warning;
-    public RawImage[] hearts;
     public SpawnManager spawnManager;
-    public Transform groundContainer;
-    public Transform obstacleContainer;
-    public GameObject[] obstacles;
-    public GameObject[] items;
+    public Transform groundContainer, obstacleContainer;
+    public Transform[] dinos;
+    public GameObject start, gameover, status;
+    public GameObject[] obstacles, items;
+    public TextMeshProUGUI score, bonus;
+    public RawImage warning;
+    public RawImage[] hearts = new RawImage[3];
 
     public static Scene Build()
     {
         Host.Reset();
-        Scene scene = new Scene();
-        scene.camera = new GameObject("Main Camera").AddComponent<Camera>();
-        scene.camera.fieldOfView = 37.74577f;
+        return new Scene();
+    }
 
+    private Scene()
+    {
+        camera = new GameObject("Main Camera").AddComponent<Camera>();
+        camera.fieldOfView = 37.74577f;
         GameObject player = new GameObject("PlayerControl");
         player.tag = "PlayerControl";
-        scene.control = player.AddComponent<PlayerControl>();
-        scene.dinos = new Transform[]
-        {
-            Dino(scene.control, "standing", 0.5f),
-            Dino(scene.control, "sliding", 0.3f),
-            Make("flying", player.transform, 1.5f).transform,
-            Make("dead", player.transform).transform
-        };
-        object dinos = New(scene.control, "_dinos");
-        string[] dinoFields = { "standingDino", "slidingDino", "flyingDino", "deadDino" };
-        for (int i = 0; i < dinoFields.Length; i++)
-        {
-            Set(dinos, dinoFields[i], scene.dinos[i]);
-        }
+        control = player.AddComponent<PlayerControl>();
+        dinos = new Transform[] { Dino("standing", 0.5f), Dino("sliding", 0.3f), Make("flying", player.transform, 1.5f).transform, Make("dead", player.transform).transform };
+        Set(New(control, "_dinos"), "standingDino", dinos[0], "slidingDino", dinos[1], "flyingDino", dinos[2], "deadDino", dinos[3]);
 
         Transform canvas = new GameObject("Canvas").transform;
-        scene.start = Make("start", canvas);
-        scene.gameover = Make("gameover", canvas);
-        Make("Score", scene.gameover.transform).AddComponent<TextMeshProUGUI>();
-        scene.status = Make("status", canvas);
-        Status statusBar = scene.status.AddComponent<Status>();
-        scene.score = Make("score", scene.status.transform).AddComponent<TextMeshProUGUI>();
-        scene.bonus = Make("bonus", scene.status.transform).AddComponent<TextMeshProUGUI>();
-        scene.bonus.text = "+100";
-        scene.bonus.gameObject.SetActive(false);
-        scene.warning = Make("warning", scene.status.transform).AddComponent<RawImage>();
-        scene.warning.gameObject.SetActive(false);
-        scene.hearts = new RawImage[3];
-        for (int i = 0; i < scene.hearts.Length; i++)
+        start = Make("start", canvas);
+        gameover = Make("gameover", canvas);
+        Make("Score", gameover.transform).AddComponent<TextMeshProUGUI>();
+        status = Make("status", canvas);
+        score = Make("score", status.transform).AddComponent<TextMeshProUGUI>();
+        bonus = Make("bonus", status.transform).AddComponent<TextMeshProUGUI>();
+        bonus.text = "+100";
+        bonus.gameObject.SetActive(false);
+        warning = Make("warning", status.transform).AddComponent<RawImage>();
+        warning.gameObject.SetActive(false);
+        for (int i = 0; i < hearts.Length; i++)
         {
-            scene.hearts[i] = Make("heart", scene.status.transform).AddComponent<RawImage>();
+            hearts[i] = Make("heart", status.transform).AddComponent<RawImage>();
         }
-        Set(statusBar, "_score", scene.score);
-        Set(statusBar, "_bonus", scene.bonus);
-        Set(statusBar, "_warning", scene.warning);
-        Set(statusBar, "_redHearts", scene.hearts);
-        object screens = New(scene.control, "_screens");
-        Set(screens, "start", scene.start);
-        Set(screens, "gameover", scene.gameover);
-        Set(screens, "status", scene.status);
+        Status statusBar = status.AddComponent<Status>();
+        Set(statusBar, "_score", score, "_bonus", bonus, "_warning", warning, "_redHearts", hearts);
+        Set(New(control, "_screens"), "start", start, "gameover", gameover, "status", status);
 
         GameObject spawner = new GameObject("SpawnManager");
-        scene.spawnManager = spawner.AddComponent<SpawnManager>();
-        scene.groundContainer = Make("ground", spawner.transform).transform;
-        scene.obstacleContainer = Make("obstacles", spawner.transform).transform;
+        spawnManager = spawner.AddComponent<SpawnManager>();
+        groundContainer = Make("ground", spawner.transform).transform;
+        obstacleContainer = Make("obstacles", spawner.transform).transform;
         Transform[] bgContainers = { Make("far", spawner.transform).transform, Make("near", spawner.transform).transform };
-        Set(scene.control, "_spawnManager", scene.spawnManager);
-        Set(scene.control, "_camera", scene.camera);
+        Set(control, "_spawnManager", spawnManager, "_camera", camera);
 
         // Prefabs stay under an inactive object, so they never run themselves.
         Transform prefabs = new GameObject("Prefabs").transform;
@@ -94,7 +73,7 @@ public class Scene
         {
             background.AddComponent<MeshRenderer>().bounds.size = new Vector3(12f, 3f, 0f);
         }
-        scene.obstacles = new GameObject[]
+        obstacles = new GameObject[]
         {
             Obstacle(prefabs, "empty", 0.5f, new Vector3()),
             Obstacle(prefabs, "cactus", 0.5f, new Vector3(0.4f, 0.5f, 0f)),
@@ -102,37 +81,33 @@ public class Scene
             Obstacle(prefabs, "asteroid", 4f, new Vector3(0.5f, 0.5f, 0f), 0.5f)
         };
         string[] itemNames = { "Rocket", "FastForward", "Hourglass", "ControlSwitch", "Coin", "Heart", "Damage", "Camera" };
-        scene.items = new GameObject[itemNames.Length];
-        for (int i = 0; i < itemNames.Length; i++)
+        items = Array.ConvertAll(itemNames, name => Segment(prefabs, name, "ITEM::" + name, 0.5f));
+        foreach (GameObject item in items)
         {
-            scene.items[i] = Segment(prefabs, itemNames[i], "ITEM::" + itemNames[i], 0.5f);
-            scene.items[i].AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0f);
+            item.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0f);
         }
-        Set(scene.spawnManager, "_groundPrefab", ground);
-        Set(scene.spawnManager, "_bgPrefab", backgrounds);
-        Set(scene.spawnManager, "_obstacles", scene.obstacles);
-        Set(scene.spawnManager, "_obsProbDist", new int[] { 40, 30, 20, 10 });
-        Set(scene.spawnManager, "_items", scene.items);
-        Set(scene.spawnManager, "_itemsProbDist", new int[] { 13, 13, 13, 13, 12, 12, 12, 12 });
-        Set(scene.spawnManager, "_groundContainer", scene.groundContainer);
-        Set(scene.spawnManager, "_obstacleContainer", scene.obstacleContainer);
-        Set(scene.spawnManager, "_bgContainer", bgContainers);
-        Set(scene.spawnManager, "_statusBar", statusBar);
-        return scene;
+        Set(spawnManager, "_groundPrefab", ground, "_bgPrefab", backgrounds, "_obstacles", obstacles, "_obsProbDist", new int[] { 40, 30, 20, 10 },
+            "_items", items, "_itemsProbDist", new int[] { 13, 13, 13, 13, 12, 12, 12, 12 }, "_groundContainer", groundContainer,
+            "_obstacleContainer", obstacleContainer, "_bgContainer", bgContainers, "_statusBar", statusBar);
     }
 
-    // Sets a serialized field by name, private ones too.
-    public static void Set(object target, string field, object value)
+    // Sets serialized fields by name, private ones too: a name, then its value, and so on.
+    public static void Set(object target, params object[] fields)
     {
-        Field(target, field).SetValue(target, value);
+        for (int i = 0; i < fields.Length; i += 2)
+        {
+            Field(target, (string)fields[i]).SetValue(target, fields[i + 1]);
+        }
     }
 
     // One line of what a player sees.
     public string Describe()
     {
         StringBuilder line = new StringBuilder(string.Format("{0:0.00} s | {1}", Host.GameTime, start.activeSelf ? "start screen" : gameover.activeSelf ? "game over" : "status bar"));
-        Transform dino = Array.Find(dinos, d => d.gameObject.activeSelf);
-        line.Append(dino == null ? " | no dino" : string.Format(" | {0} dino, height {1:0.00}", dino.gameObject.name, dino.position.y));
+        foreach (Transform dino in Array.FindAll(dinos, d => d.gameObject.activeSelf))
+        {
+            line.AppendFormat(" | {0} dino, height {1:0.00}", dino.gameObject.name, dino.position.y);
+        }
         if (status.activeSelf)
         {
             line.AppendFormat(" | score {0} | hearts {1}", score.text, Array.FindAll(hearts, heart => heart.gameObject.activeSelf).Length);
@@ -145,20 +120,13 @@ public class Scene
         ahead.Sort((a, b) => a.transform.position.x.CompareTo(b.transform.position.x));
         foreach (Collider collider in ahead.GetRange(0, Math.Min(3, ahead.Count)))
         {
-            Vector3 position = collider.transform.position;
-            line.AppendFormat(" | {0} {1:0.0} ahead at height {2:0.0}", collider.gameObject.tag, position.x - x, position.y);
+            line.AppendFormat(" | {0} {1:0.0} ahead at height {2:0.0}", collider.gameObject.tag, collider.transform.position.x - x, collider.transform.position.y);
         }
-        if (gameover.activeSelf)
-        {
-            line.Append(" | " + gameover.transform.Find("Score").GetComponent<TextMeshProUGUI>().text);
-        }
+        line.Append(gameover.activeSelf ? " | " + gameover.transform.Find("Score").GetComponent<TextMeshProUGUI>().text : "");
         return line.ToString();
     }
 
-    private static FieldInfo Field(object target, string field)
-    {
-        return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-    }
+    private static FieldInfo Field(object target, string field) => target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
     // Fills a [System.Serializable] field with a new instance, as Unity's serializer does.
     private static object New(object target, string field)
@@ -177,7 +145,7 @@ public class Scene
         return made;
     }
 
-    private static Transform Dino(PlayerControl control, string name, float height)
+    private Transform Dino(string name, float height)
     {
         GameObject dino = Make(name, control.transform);
         dino.AddComponent<Rigidbody>();
@@ -189,11 +157,7 @@ public class Scene
     private static GameObject Segment(Transform prefabs, string name, string tag, float height, float leftSpeed = 2.9f, float downSpeed = 0f, float depth = 0f)
     {
         GameObject segment = Make(name, prefabs, 0f, tag);
-        SegmentControl control = segment.AddComponent<SegmentControl>();
-        Set(control, "_height", height);
-        Set(control, "_leftSpeed", leftSpeed);
-        Set(control, "_downSpeed", downSpeed);
-        Set(control, "_depth", depth);
+        Set(segment.AddComponent<SegmentControl>(), "_height", height, "_leftSpeed", leftSpeed, "_downSpeed", downSpeed, "_depth", depth);
         return segment;
     }
 

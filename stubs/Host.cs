@@ -25,10 +25,7 @@ public static class Host
         public double resumeAt;
     }
 
-    public static double GameTime
-    {
-        get { return Frames * (double)FrameTime; }
-    }
+    public static double GameTime => Frames * (double)FrameTime;
 
     // Clears the world, for a new scene.
     public static void Reset()
@@ -43,10 +40,7 @@ public static class Host
     }
 
     // The key reads as pressed through the next frame.
-    public static void Press(KeyCode key)
-    {
-        _pressed.Add(key);
-    }
+    public static void Press(KeyCode key) => _pressed.Add(key);
 
     public static void Run(float seconds)
     {
@@ -61,6 +55,7 @@ public static class Host
         Frames++;
         (Keys, _pressed) = (_pressed, Keys);
         Send("FixedUpdate");
+        Physics.Step();
         Send("Update");
         foreach (Routine routine in _routines.ToArray())
         {
@@ -89,13 +84,14 @@ public static class Host
         return found;
     }
 
+    // Awake runs once, when the object is first active in the hierarchy.
     internal static void Wake(GameObject gameObject)
     {
         List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         Collect(gameObject.transform, behaviours);
         foreach (MonoBehaviour behaviour in behaviours)
         {
-            if (!behaviour._awoken)
+            if (!behaviour._awoken && gameObject.activeInHierarchy)
             {
                 behaviour._awoken = true;
                 Call(behaviour, "Awake");
@@ -103,10 +99,7 @@ public static class Host
         }
     }
 
-    internal static void Destroy(GameObject gameObject)
-    {
-        _destroyed.Add(gameObject);
-    }
+    internal static void Destroy(GameObject gameObject) => _destroyed.Add(gameObject);
 
     internal static void StartCoroutine(IEnumerator body)
     {
@@ -115,10 +108,7 @@ public static class Host
         Advance(routine);
     }
 
-    internal static void StopCoroutine(IEnumerator body)
-    {
-        _routines.RemoveAll(routine => routine.body == body);
-    }
+    internal static void StopCoroutine(IEnumerator body) => _routines.RemoveAll(routine => routine.body == body);
 
     // Sends a message by name, private ones too.
     internal static void Call(MonoBehaviour behaviour, string message, params object[] args)

@@ -10,10 +10,7 @@ public class Object
 {
     public string name;
 
-    internal virtual bool Destroyed
-    {
-        get { return false; }
-    }
+    internal virtual bool Destroyed => false;
 
     // A destroyed object equals null, as in Unity.
     public static bool operator ==(Object a, Object b)
@@ -23,20 +20,7 @@ public class Object
         return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
     }
 
-    public static bool operator !=(Object a, Object b)
-    {
-        return !(a == b);
-    }
-
-    public override bool Equals(object other)
-    {
-        return other is Object o && this == o;
-    }
-
-    public override int GetHashCode()
-    {
-        return base.GetHashCode();
-    }
+    public static bool operator !=(Object a, Object b) => !(a == b);
 
     public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent)
     {
@@ -44,17 +28,11 @@ public class Object
         copy.transform.parent = parent;
         copy.transform.position = position;
         copy.transform.rotation = rotation;
-        if (copy.activeInHierarchy)
-        {
-            Host.Wake(copy);
-        }
+        Host.Wake(copy);
         return copy;
     }
 
-    public static void Destroy(Object obj)
-    {
-        Host.Destroy((GameObject)obj);
-    }
+    public static void Destroy(Object obj) => Host.Destroy((GameObject)obj);
 }
 
 public class GameObject : Object
@@ -74,33 +52,18 @@ public class GameObject : Object
         Host.Roots.Add(transform);
     }
 
-    internal override bool Destroyed
-    {
-        get { return _destroyed || (transform._parent is not null && transform._parent.gameObject.Destroyed); }
-    }
+    internal override bool Destroyed => _destroyed || (transform._parent is not null && transform._parent.gameObject.Destroyed);
 
-    public GameObject gameObject
-    {
-        get { return this; }
-    }
+    public GameObject gameObject => this;
 
-    public bool activeSelf
-    {
-        get { return _active; }
-    }
+    public bool activeSelf => _active;
 
-    public bool activeInHierarchy
-    {
-        get { return _active && (transform._parent is null || transform._parent.gameObject.activeInHierarchy); }
-    }
+    public bool activeInHierarchy => _active && (transform._parent is null || transform._parent.gameObject.activeInHierarchy);
 
     public void SetActive(bool value)
     {
         _active = value;
-        if (activeInHierarchy)
-        {
-            Host.Wake(this);
-        }
+        Host.Wake(this);
     }
 
     public T AddComponent<T>() where T : Component, new()
@@ -108,29 +71,13 @@ public class GameObject : Object
         T component = new T();
         component.gameObject = this;
         _components.Add(component);
-        if (activeInHierarchy)
-        {
-            Host.Wake(this);
-        }
+        Host.Wake(this);
         return component;
     }
 
-    public T GetComponent<T>()
-    {
-        foreach (Component component in _components)
-        {
-            if (component is T found)
-            {
-                return found;
-            }
-        }
-        return default;
-    }
+    public T GetComponent<T>() => (T)(object)_components.Find(component => component is T);
 
-    public static GameObject FindGameObjectWithTag(string tag)
-    {
-        return Host.Active<Transform>().Find(t => t.gameObject.tag == tag)?.gameObject;
-    }
+    public static GameObject FindGameObjectWithTag(string tag) => Host.Active<Transform>().Find(t => t.gameObject.tag == tag)?.gameObject;
 
     // Instantiate's copy: children, components with their field values, active state, tag and name.
     internal GameObject Copy()
@@ -159,20 +106,11 @@ public class Component : Object
 {
     public GameObject gameObject { get; internal set; }
 
-    internal override bool Destroyed
-    {
-        get { return gameObject.Destroyed; }
-    }
+    internal override bool Destroyed => gameObject.Destroyed;
 
-    public Transform transform
-    {
-        get { return gameObject.transform; }
-    }
+    public Transform transform => gameObject.transform;
 
-    public T GetComponent<T>()
-    {
-        return gameObject.GetComponent<T>();
-    }
+    public T GetComponent<T>() => gameObject.GetComponent<T>();
 
     public T GetComponentInParent<T>()
     {
@@ -205,15 +143,9 @@ public class MonoBehaviour : Component
     internal bool _awoken;
     internal bool _started;
 
-    public void StartCoroutine(IEnumerator routine)
-    {
-        Host.StartCoroutine(routine);
-    }
+    public void StartCoroutine(IEnumerator routine) => Host.StartCoroutine(routine);
 
-    public void StopCoroutine(IEnumerator routine)
-    {
-        Host.StopCoroutine(routine);
-    }
+    public void StopCoroutine(IEnumerator routine) => Host.StopCoroutine(routine);
 }
 
 public class Transform : Component
@@ -241,30 +173,15 @@ public class Transform : Component
         }
     }
 
-    public int childCount
-    {
-        get { return _children.Count; }
-    }
+    public int childCount => _children.Count;
 
-    public Transform GetChild(int index)
-    {
-        return _children[index];
-    }
+    public Transform GetChild(int index) => _children[index];
 
-    public Transform Find(string name)
-    {
-        return _children.Find(child => child.gameObject.name == name);
-    }
+    public Transform Find(string name) => _children.Find(child => child.gameObject.name == name);
 
-    public void Translate(Vector3 translation)
-    {
-        _local = _local + translation;
-    }
+    public void Translate(Vector3 translation) => _local = _local + translation;
 
-    internal List<Transform> Siblings()
-    {
-        return _parent is null ? Host.Roots : _parent._children;
-    }
+    internal List<Transform> Siblings() => _parent is null ? Host.Roots : _parent._children;
 }
 
 public struct Vector3
@@ -280,35 +197,17 @@ public struct Vector3
         this.z = z;
     }
 
-    public static Vector3 up
-    {
-        get { return new Vector3(0f, 1f, 0f); }
-    }
+    public static Vector3 up => new Vector3(0f, 1f, 0f);
 
-    public static Vector3 down
-    {
-        get { return new Vector3(0f, -1f, 0f); }
-    }
+    public static Vector3 down => new Vector3(0f, -1f, 0f);
 
-    public static Vector3 left
-    {
-        get { return new Vector3(-1f, 0f, 0f); }
-    }
+    public static Vector3 left => new Vector3(-1f, 0f, 0f);
 
-    public static Vector3 operator *(Vector3 v, float f)
-    {
-        return new Vector3(v.x * f, v.y * f, v.z * f);
-    }
+    public static Vector3 operator *(Vector3 v, float f) => new Vector3(v.x * f, v.y * f, v.z * f);
 
-    public static Vector3 operator +(Vector3 a, Vector3 b)
-    {
-        return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-    }
+    public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 
-    public static Vector3 operator -(Vector3 a, Vector3 b)
-    {
-        return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-    }
+    public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 }
 
 // Holds the Euler angles it was made from.
@@ -316,15 +215,9 @@ public struct Quaternion
 {
     public Vector3 eulerAngles;
 
-    public static Quaternion identity
-    {
-        get { return new Quaternion(); }
-    }
+    public static Quaternion identity => new Quaternion();
 
-    public static Quaternion Euler(float x, float y, float z)
-    {
-        return new Quaternion { eulerAngles = new Vector3(x, y, z) };
-    }
+    public static Quaternion Euler(float x, float y, float z) => new Quaternion { eulerAngles = new Vector3(x, y, z) };
 }
 
 public struct Bounds
@@ -353,49 +246,31 @@ public enum KeyCode
 
 public static class Input
 {
-    public static bool GetKeyDown(KeyCode key)
-    {
-        return Host.Keys.Contains(key);
-    }
+    public static bool GetKeyDown(KeyCode key) => Host.Keys.Contains(key);
 }
 
 public static class Application
 {
-    public static void Quit()
-    {
-        Host.Quit = true;
-    }
+    public static void Quit() => Host.Quit = true;
 }
 
 public static class Time
 {
-    public static float deltaTime
-    {
-        get { return Host.FrameTime; }
-    }
+    public static float deltaTime => Host.FrameTime;
 }
 
 public static class Mathf
 {
-    public static float Floor(float f)
-    {
-        return (float)Math.Floor(f);
-    }
+    public static float Floor(float f) => (float)Math.Floor(f);
 
-    public static int FloorToInt(float f)
-    {
-        return (int)Math.Floor(f);
-    }
+    public static int FloorToInt(float f) => (int)Math.Floor(f);
 }
 
 public class WaitForSeconds
 {
     internal float _seconds;
 
-    public WaitForSeconds(float seconds)
-    {
-        _seconds = seconds;
-    }
+    public WaitForSeconds(float seconds) => _seconds = seconds;
 }
 
 public class SerializeFieldAttribute : Attribute

@@ -7,18 +7,19 @@ using Xunit;
 // Plays the scene that example/ builds as a player would: one frame at load, then keys and seconds.
 static class Play
 {
-    public static Scene Start(int[] obstacles = null, int[] items = null)
+    // By default only empty segments and no items come, so that only what a test places meets the dino.
+    public static Scene Load(int[] obstacles = null, int[] items = null)
     {
         Scene scene = Scene.Build();
-        if (obstacles != null)
-        {
-            Scene.Set(scene.spawnManager, "_obsProbDist", obstacles);
-        }
-        if (items != null)
-        {
-            Scene.Set(scene.spawnManager, "_itemsProbDist", items);
-        }
+        Scene.Set(scene.spawnManager, "_obsProbDist", obstacles ?? new[] { 100, 0, 0, 0 });
+        Scene.Set(scene.spawnManager, "_itemsProbDist", items ?? new int[8]);
         Host.Frame();
+        return scene;
+    }
+
+    public static Scene Start(int[] obstacles = null, int[] items = null)
+    {
+        Scene scene = Load(obstacles, items);
         Key(KeyCode.Space);
         Host.Run(0.5f);
         return scene;
@@ -30,8 +31,5 @@ static class Play
         Host.Frame();
     }
 
-    public static GameObject Place(GameObject prefab, float x, Transform parent)
-    {
-        return Object.Instantiate(prefab, new Vector3(x, 0f, 0f), Quaternion.identity, parent);
-    }
+    public static GameObject Place(GameObject prefab, float x, Transform parent) => Object.Instantiate(prefab, new Vector3(x, 0f, 0f), Quaternion.identity, parent);
 }

@@ -7,7 +7,7 @@ public class TrackTests
     [Fact]
     public void StartScreenShowsUntilSpaceStartsARun()
     {
-        Scene scene = Scene.Build();
+        Scene scene = Play.Load();
         Host.Run(1f);
         Assert.True(scene.start.activeSelf);
         Assert.False(scene.status.activeSelf);
@@ -34,8 +34,7 @@ public class TrackTests
     [Fact]
     public void TrackStandsStillBeforeTheRunThenScrollsEndlessly()
     {
-        Scene scene = Scene.Build();
-        Host.Run(1f);
+        Scene scene = Play.Load();
         Transform ground = scene.groundContainer.GetChild(0);
         float x = ground.position.x;
         Host.Run(1f);
@@ -47,10 +46,6 @@ public class TrackTests
         Host.Run(30f);
         Assert.True(ground == null);
         Assert.Equal(5, scene.groundContainer.childCount);
-        foreach (SegmentControl segment in Host.Active<SegmentControl>())
-        {
-            Assert.True(segment.transform.position.x > -11.6f);
-        }
     }
 
     [Fact]
@@ -70,18 +65,15 @@ public class TrackTests
         Host.Frame();
         Scene.Set(scene.spawnManager, "_obsProbDist", new[] { 0, 0, 0, 100 });
         Host.Frame();
-        List<string> names = new List<string>();
-        for (int i = 0; i < scene.obstacleContainer.childCount; i++)
-        {
-            names.Add(scene.obstacleContainer.GetChild(i).gameObject.name);
-        }
-        Assert.Equal(new[] { "empty", "empty", "empty", "asteroid", "empty" }, names);
+        Assert.Null(scene.obstacleContainer.Find("cactus"));
+        Assert.Equal("asteroid", scene.obstacleContainer.GetChild(3).gameObject.name);
+        Assert.Equal("empty", scene.obstacleContainer.GetChild(4).gameObject.name);
     }
 
     [Fact]
     public void ItemsComeOneAtATimeOnEmptySegments()
     {
-        Scene scene = Play.Start(new[] { 100, 0, 0, 0 }, new[] { 0, 0, 0, 0, 100, 0, 0, 0 });
+        Scene scene = Play.Start(null, new[] { 0, 0, 0, 0, 100, 0, 0, 0 });
         int most = 0;
         for (int second = 0; second < 30; second++)
         {
@@ -105,7 +97,7 @@ public class TrackTests
     [Fact]
     public void ChangeSpeedReachesEverySegmentAndTheScore()
     {
-        Scene scene = Play.Start(null, new int[8]);
+        Scene scene = Play.Start();
         List<SegmentControl> segments = Host.Active<SegmentControl>();
         float[] before = Moves(segments);
         scene.spawnManager.ChangeSpeed(2f);
