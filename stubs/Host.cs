@@ -88,10 +88,13 @@ public static class Host
     internal static void Wake(GameObject gameObject)
     {
         List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        Collect(gameObject.transform, behaviours);
+        if (gameObject.activeInHierarchy)
+        {
+            Collect(gameObject.transform, behaviours);
+        }
         foreach (MonoBehaviour behaviour in behaviours)
         {
-            if (!behaviour._awoken && gameObject.activeInHierarchy)
+            if (!behaviour._awoken)
             {
                 behaviour._awoken = true;
                 Call(behaviour, "Awake");
