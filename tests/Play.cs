@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -32,4 +33,16 @@ static class Play
     }
 
     public static GameObject Place(GameObject prefab, float x, Transform parent) => Object.Instantiate(prefab, new Vector3(x, 0f, 0f), Quaternion.identity, parent);
+
+    // How far each segment moves left in one frame.
+    public static float[] Moves(List<SegmentControl> segments)
+    {
+        float[] x = segments.ConvertAll(s => s.transform.position.x).ToArray();
+        Host.Frame();
+        for (int i = 0; i < x.Length; i++)
+        {
+            x[i] -= segments[i].transform.position.x;
+        }
+        return x;
+    }
 }

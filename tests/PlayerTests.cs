@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -14,9 +15,7 @@ public class PlayerTests
     private static float Speed(Scene scene)
     {
         Transform ground = scene.groundContainer.GetChild(scene.groundContainer.childCount - 1);
-        float x = ground.position.x;
-        Host.Frame();
-        return (x - ground.position.x) / (2.9f * Host.FrameTime);
+        return Play.Moves(new List<SegmentControl> { ground.GetComponent<SegmentControl>() })[0] / (2.9f * Host.FrameTime);
     }
 
     private static bool Shows(Component component) => component.gameObject.activeSelf;

@@ -99,9 +99,9 @@ public class TrackTests
     {
         Scene scene = Play.Start();
         List<SegmentControl> segments = Host.Active<SegmentControl>();
-        float[] before = Moves(segments);
+        float[] before = Play.Moves(segments);
         scene.spawnManager.ChangeSpeed(2f);
-        float[] after = Moves(segments);
+        float[] after = Play.Moves(segments);
         for (int i = 0; i < segments.Count; i++)
         {
             Assert.Equal(2f * before[i], after[i], 4);
@@ -118,17 +118,5 @@ public class TrackTests
         Scene.Build();
         Play.Key(KeyCode.Escape);
         Assert.True(Host.Quit);
-    }
-
-    // How far each segment moves left in one frame.
-    private static float[] Moves(List<SegmentControl> segments)
-    {
-        float[] x = segments.ConvertAll(s => s.transform.position.x).ToArray();
-        Host.Frame();
-        for (int i = 0; i < x.Length; i++)
-        {
-            x[i] -= segments[i].transform.position.x;
-        }
-        return x;
     }
 }
