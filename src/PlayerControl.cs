@@ -257,12 +257,13 @@ public class PlayerControl : MonoBehaviour
         catch
         {
         }
+        _resetDino = true;
         if (_dinos.standingDino == null || _dinos.slidingDino == null)
         {
             yield break;
         }
         ChangeDino(_dinos.slidingDino, false);
-        ChangeDino(_dinos.standingDino);
+        ChangeDino(_dinos.standingDino, !_gameEnd && !_rocketActive);
     }
 
     IEnumerator ResetItem()
@@ -289,7 +290,7 @@ public class PlayerControl : MonoBehaviour
         _jumpkey = KeyCode.UpArrow;
         _slidekey = KeyCode.DownArrow;
         ChangeDino(_dinos.flyingDino, false);
-        ChangeDino(_dinos.standingDino);
+        ChangeDino(_dinos.standingDino, !_gameEnd && !_dinos.slidingDino.gameObject.activeSelf);
         _rocketActive = false;
         _spawnManager.SetItemActive(false);
     }

@@ -17,11 +17,12 @@ public class SpawnManager : MonoBehaviour
     private float _currSpeedFactor = 1f;
     private GameObject _item;
     private bool _itemActive = false;
+    private System.Random _random = new System.Random();
 
     private GameObject _GetRandomObstacle()
     {
         int randVal;
-        System.Random obj = new System.Random();
+        System.Random obj = _random;
         randVal = obj.Next(0, 100);
         int tempProb = 0;
 
@@ -38,7 +39,7 @@ public class SpawnManager : MonoBehaviour
     private GameObject _GetRandomItem()
     {
         int randVal;
-        System.Random obj = new System.Random();
+        System.Random obj = _random;
         randVal = obj.Next(0, 100);
         int tempProb = 0;
 

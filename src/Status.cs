@@ -38,7 +38,7 @@ public class Status : MonoBehaviour
     {
         if (!_control.IsGameEnd() || _currLives != 0)
         {
-            _currScore += 0.01f * _currSpeedFactor;
+            _currScore += 0.5f * _currSpeedFactor * Time.deltaTime;
             _score.text = Mathf.Floor(_currScore).ToString();
             _updatedLives = _control.GetLives();
         }

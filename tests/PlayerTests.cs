@@ -57,6 +57,16 @@ public class PlayerTests
         Play.Key(KeyCode.UpArrow);
         Host.Run(0.1f);
         Assert.True(Shows(scene.dinos[0]));
+
+        Host.Run(1f);
+        Play.Key(KeyCode.UpArrow);
+        Host.Run(0.6f);
+        Play.Key(KeyCode.DownArrow);
+        Play.Place(scene.items[0], -2.4f, scene.spawnManager.transform);
+        Host.Run(2.2f);
+        Assert.False(Shows(scene.dinos[0]));
+        Host.Run(9f);
+        Assert.True(Shows(scene.dinos[0]));
     }
 
     [Fact]
@@ -88,7 +98,10 @@ public class PlayerTests
 
         Pick(scene, 1);
         Assert.Equal(2f, Speed(scene), 1);
-        Host.Run(10f);
+        Host.Run(9f);
+        Play.Key(KeyCode.DownArrow);
+        Host.Run(1f);
+        Assert.False(Shows(scene.dinos[0]));
         Pick(scene, 2);
         Assert.Equal(0.5f, Speed(scene), 1);
         Host.Run(10f);
@@ -143,6 +156,8 @@ public class PlayerTests
     {
         Scene scene = Play.Start(null, new[] { 0, 0, 0, 0, 100, 0, 0, 0 });
         GameObject cactus = Play.Place(scene.obstacles[1], 3f, scene.obstacleContainer);
+        Pick(scene, 1);
+        Play.Key(KeyCode.DownArrow);
         for (int i = 0; i < 3; i++)
         {
             Pick(scene, 6);
@@ -156,6 +171,9 @@ public class PlayerTests
         float x = cactus.transform.position.x;
         Host.Run(1f);
         Assert.Equal(x, cactus.transform.position.x);
+        Assert.False(Shows(scene.dinos[0]));
+        Host.Run(1f);
+        Assert.False(Shows(scene.dinos[0]));
 
         Play.Key(KeyCode.Space);
         Host.Frame();
