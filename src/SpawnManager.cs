@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class SpawnManager : MonoBehaviour
@@ -21,9 +20,7 @@ public class SpawnManager : MonoBehaviour
 
     private GameObject _GetRandomObstacle()
     {
-        int randVal;
-        System.Random obj = _random;
-        randVal = obj.Next(0, 100);
+        int randVal = _random.Next(0, 100);
         int tempProb = 0;
 
         for (int i = 0; i < _obstacles.Length; i++)
@@ -38,9 +35,7 @@ public class SpawnManager : MonoBehaviour
     }
     private GameObject _GetRandomItem()
     {
-        int randVal;
-        System.Random obj = _random;
-        randVal = obj.Next(0, 100);
+        int randVal = _random.Next(0, 100);
         int tempProb = 0;
 
         for (int i = 0; i < _items.Length; i++)
@@ -85,7 +80,7 @@ public class SpawnManager : MonoBehaviour
                 y.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
                 if (tempObstacle.name == "asteroid")
                 {
-                    Transform last = _obstacleContainer.GetChild(_obstacleContainer.childCount - 1 - 1);
+                    Transform last = _obstacleContainer.GetChild(_obstacleContainer.childCount - 2);
                     Vector3 lastPos = last.position;
                     Destroy(last.gameObject);
                     var z = Instantiate(_obstacles[0], lastPos, Quaternion.identity, _obstacleContainer);
@@ -97,7 +92,7 @@ public class SpawnManager : MonoBehaviour
                 var y = Instantiate(tempObstacle, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x, 0.5f, 0f), Quaternion.identity, _obstacleContainer);
                 y.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
                 GameObject tempItem = _GetRandomItem();
-                if ((tempItem != null) && (_item == null) && (!_itemActive))
+                if (tempItem != null && _item == null && !_itemActive)
                 {
                     _item = Instantiate(tempItem, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x, 0.5f, 0f), Quaternion.identity, transform);
                 }
@@ -107,7 +102,7 @@ public class SpawnManager : MonoBehaviour
         {
             if (_bgContainer[i].childCount < 3)
             {
-                Instantiate(_bgPrefab[i], new Vector3(_bgContainer[i].GetChild(_bgContainer[i].childCount - 1).position.x + ((_bgPrefab[i].GetComponent<MeshRenderer>()).bounds.size.x - 0.1f), 0.4f, 1f), Quaternion.identity, _bgContainer[i]).GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+                Instantiate(_bgPrefab[i], new Vector3(_bgContainer[i].GetChild(_bgContainer[i].childCount - 1).position.x + (_bgPrefab[i].GetComponent<MeshRenderer>().bounds.size.x - 0.1f), 0.4f, 1f), Quaternion.identity, _bgContainer[i]).GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
             }
         }
     }
@@ -121,7 +116,7 @@ public class SpawnManager : MonoBehaviour
         }
         if (_item != null)
         {
-            Destroy(_item.gameObject);
+            Destroy(_item);
         }
     }
 

@@ -54,8 +54,6 @@ public class GameObject : Object
 
     internal override bool Destroyed => _destroyed || (transform._parent is not null && transform._parent.gameObject.Destroyed);
 
-    public GameObject gameObject => this;
-
     public bool activeSelf => _active;
 
     public bool activeInHierarchy => _active && (transform._parent is null || transform._parent.gameObject.activeInHierarchy);
