@@ -18,30 +18,30 @@ public class SpawnManager : MonoBehaviour
     private bool _itemActive = false;
     private System.Random _random = new System.Random();
 
-    private GameObject _GetRandomObstacle()
+    private GameObject GetRandomObstacle()
     {
         int randVal = _random.Next(0, 100);
-        int tempProb = 0;
+        int cumulativeProb = 0;
 
         for (int i = 0; i < _obstacles.Length; i++)
         {
-            tempProb += _obsProbDist[i];
-            if (randVal < tempProb)
+            cumulativeProb += _obsProbDist[i];
+            if (randVal < cumulativeProb)
             {
                 return _obstacles[i];
             }
         }
         return null;
     }
-    private GameObject _GetRandomItem()
+    private GameObject GetRandomItem()
     {
         int randVal = _random.Next(0, 100);
-        int tempProb = 0;
+        int cumulativeProb = 0;
 
         for (int i = 0; i < _items.Length; i++)
         {
-            tempProb += _itemsProbDist[i];
-            if (randVal < tempProb)
+            cumulativeProb += _itemsProbDist[i];
+            if (randVal < cumulativeProb)
             {
                 return _items[i];
             }
@@ -60,8 +60,8 @@ public class SpawnManager : MonoBehaviour
         Instantiate(_obstacles[0], new Vector3(5.8f, 0f, 0f), Quaternion.identity, _obstacleContainer);
         for (int i = 0; i < _bgContainer.Length; i++)
         {
-            GameObject _temp = Instantiate(_bgPrefab[i], new Vector3(-5f, 0.4f, 1f), Quaternion.identity, _bgContainer[i]);
-            _temp.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+            GameObject background = Instantiate(_bgPrefab[i], new Vector3(-5f, 0.4f, 1f), Quaternion.identity, _bgContainer[i]);
+            background.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
         }
         _itemActive = false;
     }
@@ -71,30 +71,30 @@ public class SpawnManager : MonoBehaviour
     {
         if (_groundContainer.childCount < 5)
         {
-            var x = Instantiate(_groundPrefab, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x + 5.72f, 0, 0), Quaternion.identity, _groundContainer);
-            x.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
-            GameObject tempObstacle = _GetRandomObstacle();
-            if (tempObstacle.tag != "Empty")
+            var ground = Instantiate(_groundPrefab, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x + 5.72f, 0, 0), Quaternion.identity, _groundContainer);
+            ground.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+            GameObject obstaclePrefab = GetRandomObstacle();
+            if (obstaclePrefab.tag != "Empty")
             {
-                var y = Instantiate(tempObstacle, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x, 0.5f, 0f), Quaternion.identity, _obstacleContainer);
-                y.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
-                if (tempObstacle.name == "asteroid")
+                var obstacle = Instantiate(obstaclePrefab, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x, 0.5f, 0f), Quaternion.identity, _obstacleContainer);
+                obstacle.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+                if (obstaclePrefab.name == "asteroid")
                 {
                     Transform last = _obstacleContainer.GetChild(_obstacleContainer.childCount - 2);
                     Vector3 lastPos = last.position;
                     Destroy(last.gameObject);
-                    var z = Instantiate(_obstacles[0], lastPos, Quaternion.identity, _obstacleContainer);
-                    z.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+                    var empty = Instantiate(_obstacles[0], lastPos, Quaternion.identity, _obstacleContainer);
+                    empty.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
                 }
             }
             else
             {
-                var y = Instantiate(tempObstacle, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x, 0.5f, 0f), Quaternion.identity, _obstacleContainer);
-                y.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
-                GameObject tempItem = _GetRandomItem();
-                if (tempItem != null && _item == null && !_itemActive)
+                var obstacle = Instantiate(obstaclePrefab, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x, 0.5f, 0f), Quaternion.identity, _obstacleContainer);
+                obstacle.GetComponent<SegmentControl>().SetSpeed(_currSpeedFactor);
+                GameObject itemPrefab = GetRandomItem();
+                if (itemPrefab != null && _item == null && !_itemActive)
                 {
-                    _item = Instantiate(tempItem, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x, 0.5f, 0f), Quaternion.identity, transform);
+                    _item = Instantiate(itemPrefab, new Vector3(_groundContainer.GetChild(_groundContainer.childCount - 1).position.x, 0.5f, 0f), Quaternion.identity, transform);
                 }
             }
         }
