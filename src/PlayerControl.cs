@@ -28,8 +28,8 @@ public class PlayerControl : MonoBehaviour
 
     private bool _resetDino = true;
 
-    private KeyCode _jumpkey = KeyCode.UpArrow;
-    private KeyCode _slidekey = KeyCode.DownArrow;
+    private KeyCode _jumpKey = KeyCode.UpArrow;
+    private KeyCode _slideKey = KeyCode.DownArrow;
 
     private bool _gameEnd = true;
     private bool _rocketActive = false;
@@ -83,7 +83,7 @@ public class PlayerControl : MonoBehaviour
 
     void Jumping()
     {
-        if (Input.GetKeyDown(_jumpkey) && _jumpsLeft > 0)
+        if (Input.GetKeyDown(_jumpKey) && _jumpsLeft > 0)
         {
             _dinos.standingDino.GetComponent<Rigidbody>().AddForce((Vector3.up * _currSpeed) * _jumpsLeft, ForceMode.Impulse);
             _jumpsLeft -= 1;
@@ -92,7 +92,7 @@ public class PlayerControl : MonoBehaviour
 
     void Sliding()
     {
-        if (Input.GetKeyDown(_slidekey))
+        if (Input.GetKeyDown(_slideKey))
         {
             StartCoroutine(ChangeDinoSliding());
             _slidingTimeLeft = _slidingTime;
@@ -140,8 +140,8 @@ public class PlayerControl : MonoBehaviour
                     StartCoroutine(ResetItem());
                     break;
                 case "ITEM::ControlSwitch":
-                    _slidekey = KeyCode.UpArrow;
-                    _jumpkey = KeyCode.DownArrow;
+                    _slideKey = KeyCode.UpArrow;
+                    _jumpKey = KeyCode.DownArrow;
                     StartCoroutine(ResetItem());
                     break;
                 case "ITEM::Coin":
@@ -211,7 +211,7 @@ public class PlayerControl : MonoBehaviour
     IEnumerator ChangeDinoSliding()
     {
         _resetDino = false;
-        IEnumerator kl = KeyListener(_jumpkey);
+        IEnumerator kl = KeyListener(_jumpKey);
         StartCoroutine(kl);
         _dinos.standingDino.GetComponent<Rigidbody>().AddForce((Vector3.down * _currSpeed) * 2f, ForceMode.Impulse);
         while (_dinos.standingDino.position.y > 0.55)
@@ -243,7 +243,7 @@ public class PlayerControl : MonoBehaviour
     IEnumerator ResetSliding()
     {
         _resetDino = false;
-        IEnumerator kl = KeyListener(_jumpkey);
+        IEnumerator kl = KeyListener(_jumpKey);
         StartCoroutine(kl);
         while (_slidingTimeLeft > 0 && !_resetDino)
         {
@@ -287,8 +287,8 @@ public class PlayerControl : MonoBehaviour
         _spawnManager.ChangeSpeed(1f);
         _dinos.standingDino.GetComponent<Rigidbody>().drag = 0f;
         _currSpeed = _speed;
-        _jumpkey = KeyCode.UpArrow;
-        _slidekey = KeyCode.DownArrow;
+        _jumpKey = KeyCode.UpArrow;
+        _slideKey = KeyCode.DownArrow;
         ChangeDino(_dinos.flyingDino, false);
         ChangeDino(_dinos.standingDino, !_gameEnd && !_dinos.slidingDino.gameObject.activeSelf);
         _rocketActive = false;

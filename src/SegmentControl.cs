@@ -3,9 +3,9 @@ using UnityEngine;
 public class SegmentControl : MonoBehaviour
 {
     [SerializeField] private float _leftSpeed = 2.9f;
-    private float _curr_leftSpeed = 2.9f;
+    private float _currLeftSpeed = 2.9f;
     [SerializeField] private float _downSpeed;
-    private float _curr_downSpeed;
+    private float _currDownSpeed;
     [SerializeField] private float _height = 0.5f;
     [SerializeField] private float _depth;
     [SerializeField] private float _destroyZone = -11.6f;
@@ -16,17 +16,17 @@ public class SegmentControl : MonoBehaviour
     void Awake()
     {
         transform.position = new Vector3(transform.position.x, _height, _depth);
-        _curr_downSpeed = _downSpeed;
-        _curr_leftSpeed = _leftSpeed;
+        _currDownSpeed = _downSpeed;
+        _currLeftSpeed = _leftSpeed;
         _control = GameObject.FindGameObjectWithTag("PlayerControl").GetComponent<PlayerControl>();
     }
 
     private void FixedUpdate()
     {
         if (!_control.IsGameEnd()) {
-            transform.Translate(Vector3.down * _curr_downSpeed * Time.deltaTime);
-            transform.Translate(Vector3.left * _curr_leftSpeed * Time.deltaTime);
-            if (transform.position.x <= (_destroyZone + (_curr_leftSpeed * Time.deltaTime)))
+            transform.Translate(Vector3.down * _currDownSpeed * Time.deltaTime);
+            transform.Translate(Vector3.left * _currLeftSpeed * Time.deltaTime);
+            if (transform.position.x <= (_destroyZone + (_currLeftSpeed * Time.deltaTime)))
             {
                 Destroy(gameObject);
             }
@@ -35,8 +35,8 @@ public class SegmentControl : MonoBehaviour
 
     public float SetSpeed(float factor)
     {
-        _curr_leftSpeed = _leftSpeed * factor;
-        _curr_downSpeed = _downSpeed * factor;
-        return _curr_leftSpeed;
+        _currLeftSpeed = _leftSpeed * factor;
+        _currDownSpeed = _downSpeed * factor;
+        return _currLeftSpeed;
     }
 }
